@@ -9,7 +9,7 @@ namespace UnityEngine
 {
     public class Object
     {
-        public string name;
+        public virtual string name { get; set; }
         internal bool destroyed;
 
         public static implicit operator bool(Object o) => o is not null && !o.destroyed;
@@ -104,6 +104,7 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
+        public override string name { get => gameObject.name; set => gameObject.name = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
     }
 
@@ -162,6 +163,9 @@ namespace UnityEngine
             get => rotation.eulerAngles;
             set => rotation = Quaternion.Euler(value.x, value.y, value.z);
         }
+
+        public int childCount => children.Count;
+        public Transform GetChild(int index) => children[index];
 
         public Vector3 up => rotation * new Vector3(0, 1);
         public Vector3 right => rotation * new Vector3(1, 0);

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using org.RvnTools.Core;
-using RavingBots.Sportsbook;
-using SmartFormat.Core.Text;
-using SolreTec.Common.Game;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -1,7 +1,6 @@
 using System;
 using org.RvnTools.Core;
 using org.RvnTools.Core.Path;
-using RavingBots.Sportsbook;
 using UnityEngine;
 
 namespace SolreTec.Tower

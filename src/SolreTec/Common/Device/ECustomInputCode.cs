@@ -1,0 +1,9 @@
+namespace SolreTec.Common.Device
+{
+    public enum ECustomInputCode
+    {
+        LeftButton,
+        RightButton,
+        DoubleButton
+    }
+}
