@@ -13,7 +13,6 @@ namespace UnityEngine
 
         public Vector2(float x, float y) => (this.x, this.y) = (x, y);
 
-        public static Vector2 zero => new Vector2(0, 0);
         public static Vector2 down => new Vector2(0, -1);
 
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
