@@ -13,9 +13,13 @@ namespace SolreTec
         public Transform WinTr;
         public Transform BalanceTr;
 
+        private ulong pendingValue;
+
         public void Play(ulong addedValue)
         {
             Path?.StopPath();
+            pendingValue += addedValue;
+            addedValue = pendingValue;
             Blow.Stop();
             Blow.Clear();
             transform.position = WinTr.position;
@@ -26,6 +30,7 @@ namespace SolreTec
                 transform.position = Vector3.Lerp(startPos, BalanceTr.position, t);
             }).Action(()=>
             {
+                pendingValue = 0;
                 transform.position = BalanceTr.position;
                 Blow.Play();
                 Coins.Stop();

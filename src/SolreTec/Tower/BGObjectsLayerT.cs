@@ -155,7 +155,7 @@ namespace SolreTec.Tower {
             
             if (Rand.ModifyScale)
             {
-                var t = Mathf.Lerp(0.5f, 1,Rand.DistanceMin / Rand.DistanceMax);
+                var t = Mathf.Lerp(0.5f, 1,distanceMult / Rand.DistanceMax);
                 obj.SetScale(t);
             }
         }
