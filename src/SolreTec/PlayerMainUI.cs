@@ -36,7 +36,6 @@ namespace SolreTec
             AutoBind("StopHoldExit", HideExitingTooltip);
             AutoBind("UI_CantLeaveToLobby", ShowCantLeaveToLobbyTooltip);
             AutoBind("UI_InsufficientBalance", ShowInsufficientBalanceTooltip);
-            AutoBind("UI_InsufficientBalance", ShowInsufficientBalanceTooltip);
             AutoBind<ulong, float>("UI_ShowKFPanel", ShowKF);
             AutoBind<string>("UI_ShowErrorMessage", ShowError);
         }
