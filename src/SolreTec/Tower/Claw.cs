@@ -163,8 +163,8 @@ namespace SolreTec.Tower
         public void OnDrop()
         {
             Path?.StopPath();
-            var rootContainer = Model.Get<GameLogic>("GameLogicInstance");
-            Block.transform.SetParent(rootContainer.HousePartsParent,true);
+            var logic = Model.Get<GameLogic>("GameLogicInstance");
+            Block.transform.SetParent(logic.HousePartsParent,true);
             
             Path = CPath.Create()
                 .EasingBounceEaseOut(0.16f, 1, 0.6f, scaleY =>
