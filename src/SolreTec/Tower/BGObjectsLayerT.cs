@@ -147,16 +147,13 @@ namespace SolreTec.Tower {
                 move *= -1;
             }
             
-            var selfSpeed = new Vector2(move, Random.Range(Rand.SelfSpeedMin.y, Rand.SelfSpeedMax.y));
-            
-            obj.SelfSpeed = selfSpeed;
+            obj.SelfSpeed = new Vector2(move, Random.Range(Rand.SelfSpeedMin.y, Rand.SelfSpeedMax.y));
             obj.RotationSpeed = rotationSpeed;
             obj.DistanceMultiplier = distanceMult;
             
             if (Rand.ModifyScale)
             {
-                var t = Mathf.Lerp(0.5f, 1,distanceMult / Rand.DistanceMax);
-                obj.SetScale(t);
+                obj.SetScale(Mathf.Lerp(0.5f, 1,distanceMult / Rand.DistanceMax));
             }
         }
 
